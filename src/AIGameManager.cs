@@ -4,15 +4,9 @@ using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using System;
 
-using Photon.Pun;
-using Photon.Realtime;
-using Photon.Pun.UtilityScripts;
 using UnityEngine.Analytics;
 using System.Collections.Generic;
 using Random = UnityEngine.Random;
-using Photon.Voice.Unity;
-using Photon.Voice.PUN;
-using Photon.Voice;
 
 
 public class AIGameManager : MonoBehaviour

@@ -4,7 +4,6 @@ using UnityEngine;
 using Photon;
 using UnityEngine.UI;
 using TMPro;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 
 using UnityEngine.SceneManagement;

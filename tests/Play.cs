@@ -1,0 +1,29 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the host in-process on typed commands, unpaced, and keeps what it printed.</summary>
+public static class Play
+{
+	/// <summary>Starts a phone with empty prefs kept in memory.</summary>
+	public static void Fresh(int seed = 1)
+	{
+		PlayerPrefs.path = null;
+		UnityEngine.Random.InitState(seed);
+	}
+
+	public static string Run(string commands, string scene = "baseScene")
+	{
+		var sb = new StringBuilder();
+		EngineLoop.output = s => sb.AppendLine(s);
+		Host.HostProgram.Run(new StringReader(commands), false, scene);
+		return sb.ToString();
+	}
+
+	public static GameObject Find(string name) => EngineLoop.objects.First(o => o.name == name);
+	public static bool Shown(string name) => EngineLoop.objects.Any(o => o.name == name && o.activeInHierarchy);
+}
