@@ -123,7 +123,7 @@ namespace Host
 			}
 		}
 
-		/// <summary>The screen: the scene, every active panel and control with its value, and each character.</summary>
+		/// <summary>The screen: the scene, every active object, control values, and each character.</summary>
 		public static string Show()
 		{
 			var sb = new StringBuilder();
@@ -154,10 +154,9 @@ namespace Host
 						break;
 					case MonoBehaviour m: parts.Append(Scenes.Character(m)); break;
 				}
-			bool listed = parts.Length > 0 || o.name.ToLowerInvariant().Contains("panel");
-			if (listed) sb.AppendLine(new string(' ', depth * 2) + o.name + parts);
+			sb.AppendLine(new string(' ', depth * 2) + o.name + parts);
 			foreach (var child in o.transform.children.Where(c => c.gameObject.activeInHierarchy).ToList())
-				Describe(child.gameObject, listed ? depth + 1 : depth, sb);
+				Describe(child.gameObject, depth + 1, sb);
 		}
 	}
 }

@@ -14,6 +14,9 @@ namespace Host
 		public static void Register()
 		{
 			EngineLoop.scenes["baseScene"] = BaseScene;
+			EngineLoop.scenes["Controls"] = () => HowToPlay(true);
+			EngineLoop.scenes["Instructions"] = () => HowToPlay(false);
+			EngineLoop.scenes["TestScripts"] = TestScripts;
 		}
 
 		// ---- helpers -------------------------------------------------------------------------
