@@ -30,14 +30,17 @@ namespace Host
 			Run(Console.In, true, scene);
 		}
 
-		/// <summary>Starts the program on a scene and runs commands until quit or the end of input.</summary>
+		/// <summary>Starts the program on a scene (none: goes on where it is) and runs commands until quit or the end of input.</summary>
 		public static void Run(TextReader input, bool pace, string scene = "baseScene")
 		{
-			EngineLoop.Reset();
-			Scenes.Register();
-			CrossPlatformInputManager.SetAxis("Horizontal", 0);
-			CrossPlatformInputManager.SetAxis("Vertical", 0);
-			EngineLoop.LoadScene(scene);
+			if (scene != null)
+			{
+				EngineLoop.Reset();
+				Scenes.Register();
+				CrossPlatformInputManager.SetAxis("Horizontal", 0);
+				CrossPlatformInputManager.SetAxis("Vertical", 0);
+				EngineLoop.LoadScene(scene);
+			}
 
 			var lines = new BlockingCollection<string>();
 			if (pace)
@@ -155,6 +158,7 @@ namespace Host
 					case MonoBehaviour m: parts.Append(Scenes.Character(m)); break;
 				}
 			sb.AppendLine(new string(' ', depth * 2) + o.name + parts);
+			if (parts.ToString().Contains(" at (")) return; // a character: its state line stands for its parts
 			foreach (var child in o.transform.children.Where(c => c.gameObject.activeInHierarchy).ToList())
 				Describe(child.gameObject, depth + 1, sb);
 		}

@@ -17,6 +17,7 @@ namespace Host
 			EngineLoop.scenes["Controls"] = () => HowToPlay(true);
 			EngineLoop.scenes["Instructions"] = () => HowToPlay(false);
 			EngineLoop.scenes["TestScripts"] = TestScripts;
+			EngineLoop.scenes["JKTAI"] = SinglePlayer;
 		}
 
 		// ---- helpers -------------------------------------------------------------------------
@@ -86,9 +87,6 @@ namespace Host
 			if (clip != null) a.clip = Art<AudioClip>(clip);
 			return a;
 		}
-
-		/// <summary>What the show command prints of a character script; empty for other scripts.</summary>
-		public static string Character(MonoBehaviour m) => "";
 
 		// ---- baseScene: the main menu -----------------------------------------------------------
 

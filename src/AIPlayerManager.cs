@@ -612,7 +612,7 @@ public class AIPlayerManager : MonoBehaviour
                     // about 360, so its sign is unreliable for that frame.
                     float howAngle = prevRotY - this.transform.rotation.eulerAngles.y;
                     countRot++;
-                    if (isHolding && myType == 2)
+                    if (isBullHoldingPlayer && myType == 2)
                     {
                         // While the bull holds a rider, the turn triggers are refreshed only every
                         // fifth frame so the animator is not flooded with triggers.
@@ -653,7 +653,7 @@ public class AIPlayerManager : MonoBehaviour
                     {
                         // A player only moves while not getting up; the bull only moves while it
                         // is not holding. A held bull turns in place.
-                        if ((myType == 1 && !isGettingUp) || (myType == 2 && !isHolding))
+                        if ((myType == 1 && !isGettingUp) || (myType == 2 && !isBullHoldingPlayer))
                         {
                             Vector3 simpleVector = this.transform.TransformDirection(Vector3.forward);
                             // SimpleMove applies gravity and takes speed per second, so no

@@ -777,7 +777,7 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
 
                 // Only the bull (type 2) with a rider plays turn animations. Everyone else starts
                 // the run animation instead.
-                if (isHolding && myType==2)
+                if (isBullHoldingPlayer && myType==2)
                 {
 
                     // Turn triggers are only re-fired every 5th moving frame. Setting them every
@@ -822,7 +822,7 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
                 {
                     // A player (type 1) does not walk while getting up, and the bull does not walk
                     // while holding a rider. Turning still applies in both cases.
-                    if ((myType == 1 && !isGettingUp) || (myType == 2 && !isHolding))
+                    if ((myType == 1 && !isGettingUp) || (myType == 2 && !isBullHoldingPlayer))
                     {
                         Vector3 forward = transform.TransformDirection(Vector3.forward);
                         myCharacterController.SimpleMove(forward * mySpeed);

@@ -16,6 +16,9 @@ public static class Play
 		UnityEngine.Random.InitState(seed);
 	}
 
+	/// <summary>Goes on from where the last run stopped.</summary>
+	public static string More(string commands) => Run(commands, null);
+
 	public static string Run(string commands, string scene = "baseScene")
 	{
 		var sb = new StringBuilder();

@@ -160,6 +160,7 @@ namespace UnityEngine.AI
 	public class NavMeshAgent : MonoBehaviour
 	{
 		public float speed = 3.5f;
+		public float stoppingDistance;
 		public bool isStopped;
 		public Vector3 destination;
 		public Vector3 velocity { get; private set; }
@@ -168,8 +169,8 @@ namespace UnityEngine.AI
 		{
 			Vector3 from = transform.position;
 			Vector3 to = new Vector3(destination.x, from.y, destination.z);
-			if (isStopped || destination == Vector3.zero || Vector3.Distance(from, to) < 0.05f) { velocity = Vector3.zero; return; }
-			transform.position = Vector3.MoveTowards(from, to, speed * Time.deltaTime);
+			if (isStopped || destination == Vector3.zero || Vector3.Distance(from, to) <= stoppingDistance + 0.05f) { velocity = Vector3.zero; return; }
+			transform.position = Vector3.MoveTowards(from, to - (to - from).normalized * stoppingDistance, speed * Time.deltaTime);
 			transform.rotation = Quaternion.LookRotation(to - from);
 			velocity = (transform.position - from) / Time.deltaTime;
 		}
