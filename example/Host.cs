@@ -26,6 +26,7 @@ namespace Host
 			{
 				if (args[i] == "--scene") scene = args[i + 1];
 				else if (args[i] == "--prefs") PlayerPrefs.path = args[i + 1];
+				else if (args[i] == "--server") PhotonNetwork.serverAddress = args[i + 1];
 			}
 			Run(Console.In, true, scene);
 		}
@@ -35,6 +36,7 @@ namespace Host
 		{
 			if (scene != null)
 			{
+				PhotonNetwork.Disconnect();
 				EngineLoop.Reset();
 				Scenes.Register();
 				CrossPlatformInputManager.SetAxis("Horizontal", 0);
@@ -57,6 +59,7 @@ namespace Host
 			while (!EngineLoop.quitRequested)
 			{
 				EngineLoop.Frame();
+				PhotonNetwork.Service();
 				if (pace)
 				{
 					int ms = (int)(Time.time * 1000 - clock.ElapsedMilliseconds);

@@ -18,6 +18,8 @@ namespace Host
 			EngineLoop.scenes["Instructions"] = () => HowToPlay(false);
 			EngineLoop.scenes["TestScripts"] = TestScripts;
 			EngineLoop.scenes["JKTAI"] = SinglePlayer;
+			EngineLoop.scenes["newCS2"] = Lobby;
+			EngineLoop.scenes[OnlineScene] = OnlineArena;
 		}
 
 		// ---- helpers -------------------------------------------------------------------------

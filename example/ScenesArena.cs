@@ -160,6 +160,12 @@ namespace Host
 			{
 				Btn("InputManagerScript.AttackPressed", group, input.AttackPressed);
 				Btn("InputManagerScript.DashPressed", group, input.DashPressed);
+				Btn("InputManagerScript.BuckPressed", group, input.BuckPressed);
+			}
+			else
+			{
+				Btn("InputManagerScript.CatchPressed", group, input.CatchPressed);
+				Btn("InputManagerScript.DashPressed", group, input.DashPressed);
 			}
 			return group;
 		}
@@ -252,7 +258,9 @@ namespace Host
 		public static string Character(MonoBehaviour m)
 		{
 			if (m is AIPlayerManager a) return State(a.myType, a.myHP, a.myBullHP, a.isPlayerDown, a.isCatching, a.isGodMode, a.isBullHoldingPlayer);
-			if (m is myPlayerManager p) return State(p.myType, p.myHP, p.myBullHP, p.isPlayerDown, p.isCatching, p.isGodMode, p.isBullHoldingPlayer);
+			if (m is myPlayerManager p) return $" \"{p.myPlayerTextMesh.text}\" colour {p.myCircleSprite.color.r:0.#},{p.myCircleSprite.color.g:0.#},{p.myCircleSprite.color.b:0.#}" +
+				(p.myType == 1 ? " shirt " + p.mySkinmeshrenderer.material.mainTexture?.name : "") +
+				State(p.myType, p.myHP, p.myBullHP, p.isPlayerDown, p.isCatching, p.isGodMode, p.isBullHoldingPlayer);
 			return "";
 
 			string State(int type, int hp, int catches, bool down, bool riding, bool safe, bool rider) =>

@@ -27,6 +27,18 @@ public static class Play
 		return sb.ToString();
 	}
 
+	/// <summary>Runs frames, giving the network time between them, until done; false when time ran out.</summary>
+	public static bool Until(System.Func<bool> done, float seconds)
+	{
+		for (float t = 0; t < seconds; t += 0.1f)
+		{
+			if (done()) return true;
+			More("wait 0.1");
+			System.Threading.Thread.Sleep(20);
+		}
+		return done();
+	}
+
 	public static GameObject Find(string name) => EngineLoop.objects.First(o => o.name == name);
 	public static bool Shown(string name) => EngineLoop.objects.Any(o => o.name == name && o.activeInHierarchy);
 }

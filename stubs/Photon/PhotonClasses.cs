@@ -86,6 +86,7 @@ namespace Photon
 		public virtual void OnJoinedRoom() { }
 		public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
 		public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
+		public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
 		public virtual void OnFailedToConnectToPhoton(object cause) { }
 		public virtual void OnDisconnectedFromPhoton() { }
 		public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
