@@ -690,11 +690,13 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
 
     /// <summary>
     /// This is called when the rider is forced off by a hit or a counter grab. Unlike
-    /// LeaveTheBullNow, it gives no god-mode window and no point.
+    /// LeaveTheBullNow, it gives no god-mode window and no point: the catch that GrabBull
+    /// scheduled is cancelled.
     /// </summary>
     [PunRPC]
     public void ReleaseMeFromBull()
     {
+        CancelInvoke("PlayerCaughtBull");
         HitSoundStumble();
         ShowCircle();
         ShowCanvas();

@@ -157,9 +157,9 @@ namespace UnityEngine
 					Collider a = live[i], b = live[j];
 					if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.Overlaps(b)) now.Add((a, b));
 				}
-			foreach (var p in now.Where(p => !touching.Contains(p)).ToList()) Send(p, "OnTriggerEnter");
 			foreach (var p in touching.Where(p => !now.Contains(p)).ToList())
 				if (live.Contains(p.Item1) && live.Contains(p.Item2)) Send(p, "OnTriggerExit");
+			foreach (var p in now.Where(p => !touching.Contains(p)).ToList()) Send(p, "OnTriggerEnter");
 			touching.Clear();
 			touching.UnionWith(now);
 		}
