@@ -27,6 +27,7 @@ namespace Host
 				if (args[i] == "--scene") scene = args[i + 1];
 				else if (args[i] == "--prefs") PlayerPrefs.path = args[i + 1];
 				else if (args[i] == "--server") PhotonNetwork.serverAddress = args[i + 1];
+				else if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[i + 1]));
 			}
 			Run(Console.In, true, scene);
 		}

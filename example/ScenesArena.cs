@@ -257,6 +257,7 @@ namespace Host
 		/// <summary>What the show command prints of a character script; empty for other scripts.</summary>
 		public static string Character(MonoBehaviour m)
 		{
+			if (m is myCameraController cam) return cam.canFollow && cam.player ? " following " + cam.player.name : "";
 			if (m is AIPlayerManager a) return State(a.myType, a.myHP, a.myBullHP, a.isPlayerDown, a.isCatching, a.isGodMode, a.isBullHoldingPlayer);
 			if (m is myPlayerManager p) return $" \"{p.myPlayerTextMesh.text}\" colour {p.myCircleSprite.color.r:0.#},{p.myCircleSprite.color.g:0.#},{p.myCircleSprite.color.b:0.#}" +
 				(p.myType == 1 ? " shirt " + p.mySkinmeshrenderer.material.mainTexture?.name : "") +

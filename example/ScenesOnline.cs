@@ -79,6 +79,7 @@ namespace Host
 			lm.endGamePlayerNames = Texts("endGamePlayerName", lm.endGamePanel, 5);
 			lm.endGamePlayerScores = Texts("endGamePlayerScore", lm.endGamePanel, 5);
 			lm.endGameWinnerName = Txt("endGameWinnerName", lm.endGamePanel);
+
 			lm.deadPanel = Obj("deadPanel", canvas);
 			lm.bullLeftPanel = Obj("bullLeftPanel", canvas);
 
@@ -108,6 +109,7 @@ namespace Host
 
 			foreach (var panel in new[] { lm.startPanel, lm.ingamePanel, lm.endGamePanel, lm.deadPanel, lm.bullLeftPanel })
 				Btn("myGameManager.LeaveRoom", panel, gm.LeaveRoom);
+			Btn("myGameManager.CallEndGame", lm.endGamePanel, gm.CallEndGame);
 			gm.thePlayerNames = Texts("PlayerName", lm.startPanel, 5);
 			gm.startGameCreateRoomBtn = Btn("myGameManager.StartGameForCreateRoomManually", lm.startPanel, gm.StartGameForCreateRoomManually);
 			gm.timerPanel = Obj("timerPanel", lm.ingamePanel);

@@ -14,11 +14,11 @@ public sealed class Net : IDisposable
 	public string Address => "127.0.0.1:" + Server.Port;
 
 	/// <summary>Starts a phone with its own prefs file; it runs the commands paced, then quits.</summary>
-	public int Phone(string commands, string prefs = "")
+	public int Phone(string commands, string prefs = "", string args = "")
 	{
 		string file = Path.GetTempFileName();
 		File.WriteAllText(file, prefs);
-		var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "example.dll")}\" --server {Address} --prefs {file}")
+		var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "example.dll")}\" --server {Address} --prefs {file} {args}")
 		{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
 		var process = Process.Start(info);
 		var output = new System.Text.StringBuilder();
@@ -30,14 +30,18 @@ public sealed class Net : IDisposable
 		return phones.Count - 1;
 	}
 
-	/// <summary>What the phone printed, once it has quit.</summary>
-	public string Output(int phone)
+	/// <summary>What the phone printed, once it has quit (or has been switched off, with stop).</summary>
+	public string Output(int phone, bool stop = false)
 	{
 		var (process, output, _) = phones[phone];
+		if (stop && !process.HasExited) process.Kill();
 		process.WaitForExit(120000);
 		process.WaitForExit();
 		lock (output) return output.ToString();
 	}
+
+	/// <summary>The phone's PlayerPrefs file, once it has quit.</summary>
+	public string Prefs(int phone) => File.ReadAllText(phones[phone].prefs);
 
 	public void Dispose()
 	{

@@ -28,16 +28,20 @@ public static class Play
 	}
 
 	/// <summary>Runs frames, giving the network time between them, until done; false when time ran out.</summary>
-	public static bool Until(System.Func<bool> done, float seconds)
+	public static bool Until(System.Func<bool> done, float seconds, int sleep = 100)
 	{
 		for (float t = 0; t < seconds; t += 0.1f)
 		{
 			if (done()) return true;
 			More("wait 0.1");
-			System.Threading.Thread.Sleep(20);
+			System.Threading.Thread.Sleep(sleep);
 		}
 		return done();
 	}
+
+	/// <summary>A seed under which the first draw of Random.Range(0, count) is that value.</summary>
+	public static int SeedDrawing(int value, int count) =>
+		Enumerable.Range(1, 1000).First(s => new System.Random(s).Next(0, count) == value);
 
 	public static GameObject Find(string name) => EngineLoop.objects.First(o => o.name == name);
 	public static bool Shown(string name) => EngineLoop.objects.Any(o => o.name == name && o.activeInHierarchy);
