@@ -35,7 +35,7 @@ public sealed class BullRoundRun : IDisposable
 			Assert.True(Play.Until(() => Text("PlayerName" + slot) != " Waiting...", 10));
 		}
 		var gm = myGameManager.Instance;
-		Assert.True(Play.Until(() => gm.canPlayerMove && gm.inGameStarted, 40));
+		Assert.True(Play.Until(() => gm.canPlayerMove && gm.myPlayerObject != null, 40));
 		return (gm, gm.myPlayerObject.GetComponent<myPlayerManager>());
 	}
 

@@ -107,7 +107,15 @@ public class RoundRuleTests
 		Assert.False(first.isCatching);
 		Assert.False(bull.myPlayerAttachingLeft.activeSelf);
 
-		Play.More("wait 3.2");
+		// A bull with a rider turns in place (the first rider steps away, out of the back zone's kick).
+		first.transform.position += new Vector3(20, 0, 0);
+		myGameManager.Instance.myIMS.myPM = bull;
+		Vector3 at = bull.transform.position;
+		Play.More("stick 1 0\nwait 0.3\nstick 0 0");
+		Assert.Equal(at, bull.transform.position);
+		Assert.NotInRange(bull.transform.eulerAngles.y, 179.5f, 180.5f);
+
+		Play.More("wait 2.9");
 		Assert.Equal(0, first.myBullHP);
 		Assert.Equal(1, second.myBullHP);
 	}
