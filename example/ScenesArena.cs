@@ -152,6 +152,24 @@ namespace Host
 			return cam;
 		}
 
+		/// <summary>The in-game texts, control layouts and joysticks that both game managers have under the same names.</summary>
+		static void Hud(dynamic gm, GameObject panel, InputManagerScript input)
+		{
+			gm.timerPanel = Obj("timerPanel", panel);
+			gm.scoreText = Txt("scoreText", panel, "0");
+			gm.countDownGameText = Txt("countDownGameText", panel);
+			gm.countDownGameTextMesh = Tmp("countDownGameTextMesh", panel);
+			gm.audioText = Txt("audioText", panel);
+			gm.CtrText = Txt("CtrText", panel);
+			gm.latencyText = Txt("latencyText", panel);
+			gm.deerButtons = Buttons("deerButtons", panel, input, true);
+			gm.deerButtons2 = Buttons("deerButtons2", panel, input, true);
+			gm.chickenButtons = Buttons("chickenButtons", panel, input, false);
+			gm.chickenButtons2 = Buttons("chickenButtons2", panel, input, false);
+			gm.myJoystick = Obj("Joystick", panel, false);
+			gm.myJoystick2 = Obj("Joystick2", panel, false);
+		}
+
 		/// <summary>A control layout: a group of buttons, hidden until the round starts.</summary>
 		static GameObject Buttons(string name, GameObject parent, InputManagerScript input, bool bull)
 		{
@@ -189,20 +207,8 @@ namespace Host
 
 			var canvas = Obj("GameCanvas");
 			gm.gamePanel = Obj("gamePanel", canvas);
-			gm.timerPanel = Obj("timerPanel", gm.gamePanel);
+			Hud(gm, gm.gamePanel, gm.myIMS);
 			gm.timerText = Txt("timerText", gm.timerPanel, "2:00");
-			gm.scoreText = Txt("scoreText", gm.gamePanel, "0");
-			gm.countDownGameText = Txt("countDownGameText", gm.gamePanel);
-			gm.countDownGameTextMesh = Tmp("countDownGameTextMesh", gm.gamePanel);
-			gm.audioText = Txt("audioText", gm.gamePanel);
-			gm.CtrText = Txt("CtrText", gm.gamePanel);
-			gm.latencyText = Txt("latencyText", gm.gamePanel);
-			gm.deerButtons = Buttons("deerButtons", gm.gamePanel, gm.myIMS, true);
-			gm.deerButtons2 = Buttons("deerButtons2", gm.gamePanel, gm.myIMS, true);
-			gm.chickenButtons = Buttons("chickenButtons", gm.gamePanel, gm.myIMS, false);
-			gm.chickenButtons2 = Buttons("chickenButtons2", gm.gamePanel, gm.myIMS, false);
-			gm.myJoystick = Obj("Joystick", gm.gamePanel, false);
-			gm.myJoystick2 = Obj("Joystick2", gm.gamePanel, false);
 			Btn("AIGameManager.LeaveRoom", gm.gamePanel, gm.LeaveRoom);
 			gm.thePlayerNames = Enumerable.Range(1, 5).Select(i => Txt("PlayerName" + i, gm.gamePanel)).ToArray();
 			gm.topArrows = gm.bottomArrows = gm.leftArrows = gm.rightArrows = new Image[0];

@@ -101,8 +101,9 @@ public class RoundRuleTests
 
 		Put(second, bull, new Vector3(1.2f, 0, 0));
 		Play.More("wait 0.1");
-		string output = Play.More("wait 0.1");
 		second.GrabBull();
+		Assert.StartsWith("commentary_two_player_catch", AudioManagerScript.Instance.commentarySource.clip.name);
+		Assert.Equal("counter_grab", second.myAudioSource.clip.name);
 		Assert.True(Play.Until(() => bull.bullHoldingPlayerRight, 2));
 		Assert.False(first.isCatching);
 		Assert.False(bull.myPlayerAttachingLeft.activeSelf);
