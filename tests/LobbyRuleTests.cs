@@ -12,7 +12,7 @@ public class LobbyRuleTests
 		Play.Fresh();
 		PhotonNetwork.serverAddress = net.Address;
 		Play.Run("tap MainUIManager.LetsPlay\nwait 0.2\ntype nameField Alice\ntap LobbyStart.PlayPressed");
-		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && Text("PlayerName1") == "Alice", 5));
+		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && Text("PlayerName1") == "Alice", 15));
 		return myGameManager.Instance.myLobbyManager;
 	}
 

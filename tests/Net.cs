@@ -40,6 +40,18 @@ public sealed class Net : IDisposable
 		lock (output) return output.ToString();
 	}
 
+	/// <summary>Waits until the phone has printed that text; false when time ran out.</summary>
+	public bool WaitFor(int phone, string text, int seconds = 20)
+	{
+		var output = phones[phone].output;
+		for (int i = 0; i < seconds * 10; i++)
+		{
+			lock (output) if (output.ToString().Contains(text)) return true;
+			System.Threading.Thread.Sleep(100);
+		}
+		return false;
+	}
+
 	/// <summary>The phone's PlayerPrefs file, once it has quit.</summary>
 	public string Prefs(int phone) => File.ReadAllText(phones[phone].prefs);
 

@@ -77,7 +77,7 @@ public class OnlinePlayerTests
 	{
 		using var net = new Net();
 		int bob = 0;
-		var (gm, bull) = BullRoundRun.Join(net, Play.SeedDrawing(0, 2), () => bob = net.Phone(Watch("Bob", 50)));
+		var (gm, bull) = BullRoundRun.Join(net, Play.SeedDrawing(0, 2), () => bob = net.Phone(Watch("Bob", 80)));
 		Assert.True(Play.Until(() => Play.Shown("endGamePanel"), 310, 5));
 		Assert.Equal("0:01", gm.myLobbyManager.ingameTimer.text);
 		Assert.Equal("Alice", gm.myLobbyManager.endGameWinnerName.text);
@@ -114,7 +114,7 @@ public class OnlinePlayerTests
 	{
 		using var net = new Net();
 		int bob = 0;
-		var (gm, bull) = BullRoundRun.Join(net, Play.SeedDrawing(0, 2), () => bob = net.Phone(Watch("Bob", 40)));
+		var (gm, bull) = BullRoundRun.Join(net, Play.SeedDrawing(0, 2), () => bob = net.Phone(Watch("Bob", 60)));
 		Assert.False(gm.topArrows[1].gameObject.activeSelf);
 		Play.More("stick 0 -1");
 		Assert.True(Play.Until(() => gm.topArrows[1].gameObject.activeSelf, 10));

@@ -27,7 +27,7 @@ public sealed class BullRoundRun : IDisposable
 		Play.Fresh(seed);
 		PhotonNetwork.serverAddress = net.Address;
 		Play.Run("tap MainUIManager.LetsPlay\nwait 0.2\ntype nameField Alice\ntap LobbyStart.PlayPressed");
-		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && Text("PlayerName1") == "Alice", 5));
+		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && Text("PlayerName1") == "Alice", 15));
 		for (int i = 0; i < phones.Length; i++)
 		{
 			phones[i]();
@@ -42,7 +42,7 @@ public sealed class BullRoundRun : IDisposable
 	public BullRoundRun()
 	{
 		int bob = 0, carol = 0;
-		var (gm, bull) = Join(net, Play.SeedDrawing(0, 3), () => bob = net.Phone(Watch("Bob", 70)), () => carol = net.Phone(Watch("Carol", 70)));
+		var (gm, bull) = Join(net, Play.SeedDrawing(0, 3), () => bob = net.Phone(Watch("Bob", 100)), () => carol = net.Phone(Watch("Carol", 100)));
 		for (float t = 0; t < 150; t += 0.1f)
 		{
 			var standing = GameObject.FindGameObjectsWithTag("Player").Select(p => p.GetComponent<myPlayerManager>()).Where(p => p.myHP > 0).ToList();

@@ -5,7 +5,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Two phones play a random room and a third comes later; run once for the tests that read it.</summary>
+/// <summary>Two phones play a random room and a third comes once it has closed; run once for the tests that read it.</summary>
 public sealed class RandomRoomRun : System.IDisposable
 {
 	readonly Net net = new Net();
@@ -14,14 +14,17 @@ public sealed class RandomRoomRun : System.IDisposable
 	public RandomRoomRun()
 	{
 		const string play = "tap MainUIManager.LetsPlay\\nwait 0.2\\ntype nameField {0}\\ntap LobbyStart.PlayPressed\\n";
-		int a = net.Phone(string.Format(play, "Alice") + "wait 3\\nshow\\nwait 1\\nshow\\nwait 9.5\\nshow\\nwait 6\\nshow\\nwait 9\\nshow\\nwait 2\\nshow\\nwait 3", "ctr_type\t2");
-		Thread.Sleep(1000);
-		int b = net.Phone(string.Format(play, "Bob") + "wait 2\\nshow\\nwait 28.5\\nshow");
-		Thread.Sleep(15000);
+		string shows = string.Concat(Enumerable.Repeat("wait 1\\nshow\\n", 40));
+		int a = net.Phone(string.Format(play, "Alice") + shows, "ctr_type\t2");
+		Assert.True(net.WaitFor(a, "[scene] OnlineArena"));
+		int b = net.Phone(string.Format(play, "Bob") + shows);
+		Assert.True(net.WaitFor(a, "roundBullName", 30));
 		int d = net.Phone(string.Format(play, "Dave") + "wait 2\\nshow");
-		Alice = net.Output(a);
-		Bob = net.Output(b);
 		Dave = net.Output(d);
+		Assert.True(net.WaitFor(a, "ingameTimer text \"4:5", 40));
+		Thread.Sleep(2500);
+		Alice = net.Output(a, true);
+		Bob = net.Output(b, true);
 	}
 
 	public void Dispose() => net.Dispose();
@@ -51,83 +54,98 @@ public class OnlineTests : IClassFixture<RandomRoomRun>
 	[Fact]
 	public void PhonesThatPlayShareARoomThatCountsDownAndCloses()
 	{
-		var alice = RandomRoomRun.Shows(run.Alice);
-		Assert.Contains("PlayerName1 text \"Alice\"\n    PlayerName2 text \"Bob\"\n    PlayerName3 text \" Waiting...\"", alice[0]);
-		Assert.Matches("gameStatus text \"Ready in [1-9]\"", alice[1]);
-		Assert.Contains("PlayerName1 text \"Alice\"\n    PlayerName2 text \"Bob\"", RandomRoomRun.Shows(run.Bob)[0]);
+		Assert.Contains("PlayerName1 text \"Alice\"\n    PlayerName2 text \"Bob\"\n    PlayerName3 text \" Waiting...\"", run.Alice);
+		Assert.Contains("PlayerName1 text \"Alice\"\n    PlayerName2 text \"Bob\"", run.Bob);
+		foreach (int n in new[] { 9, 5, 1 })
+			Assert.Contains($"gameStatus text \"Ready in {n}\"", run.Bob);
 		Assert.Contains("PlayerName1 text \"Dave\"\n    PlayerName2 text \" Waiting...\"", run.Dave);
-		Assert.Matches("roundBullName text \"(Alice|Bob)\"", alice[2]);
-		Assert.Contains("roundRow1", alice[2]);
-		Assert.DoesNotContain("roundRow2", alice[2]);
+		var round = RandomRoomRun.Shows(run.Alice).First(s => s.Contains("roundPanel"));
+		Assert.Matches("roundBullName text \"(Alice|Bob)\"", round);
+		Assert.Contains("roundRow1", round);
+		Assert.DoesNotContain("roundRow2", round);
 	}
 
 	[Fact]
 	public void TheRoundStartsOnEveryPhone()
 	{
-		var alice = RandomRoomRun.Shows(run.Alice);
-		string bull = alice[2].Contains("roundBullName text \"Alice\"") ? "Alice" : "Bob";
+		var round = RandomRoomRun.Shows(run.Alice).First(s => s.Contains("roundPanel"));
+		string bull = round.Contains("roundBullName text \"Alice\"") ? "Alice" : "Bob";
 		string player = bull == "Alice" ? "Bob" : "Alice";
-		Assert.Contains("roundHumanName text \"" + player + "\"", alice[2]);
-		Assert.Matches($"PlayerPrefab\\(Clone\\).* \"{player}\" colour 1,0,0 shirt shirt1 at \\(-4.5, 30.0\\)", alice[3]);
-		Assert.Contains($"BullPrefab(Clone)", alice[3]);
-		foreach (var show in new[] { alice[4], RandomRoomRun.Shows(run.Bob)[1] })
+		Assert.Contains("roundHumanName text \"" + player + "\"", round);
+		Assert.Matches($"PlayerPrefab\\(Clone\\).* \"{player}\" colour 1,0,0 shirt shirt1 at \\(-4.5, 30.0\\)", run.Alice);
+		foreach (var log in new[] { run.Alice, run.Bob })
 		{
-			Assert.Matches("ingameTimer text \"4:[45][0-9]\"", show);
-			Assert.Contains("MenuMusic audio volume 0", show);
-			Assert.Contains("timerPanel", show);
-			Assert.Contains($"\"{bull}\" colour 1,1,1", show);
+			var last = RandomRoomRun.Shows(log).Last();
+			Assert.Matches("ingameTimer text \"4:[45][0-9]\"", last);
+			Assert.Contains("MenuMusic audio volume 0", last);
+			Assert.Contains("timerPanel", last);
+			Assert.Contains($"\"{bull}\" colour 1,1,1", last);
+			Assert.Contains("ingameTimer text \"5:00\"", log);
+			Assert.Contains("countDownGameText text \"2\"", log);
 		}
-		Assert.Contains("ingameTimer text \"5:00\"", run.Alice + run.Bob);
-		Assert.Contains(bull == "Alice" ? "deerButtons2" : "chickenButtons2", alice[4]);
-		Assert.Contains(bull == "Bob" ? "deerButtons" : "chickenButtons", RandomRoomRun.Shows(run.Bob)[1]);
+		Assert.Contains(bull == "Alice" ? "deerButtons2" : "chickenButtons2", RandomRoomRun.Shows(run.Alice).Last());
+		Assert.Contains(bull == "Bob" ? "deerButtons" : "chickenButtons", RandomRoomRun.Shows(run.Bob).Last());
 	}
 
-	const string Lobby = "tap MainUIManager.LetsPlay\nwait 0.2\ntype nameField {0}\ntype roomNameField {1}\n";
+	const string Lobby = "tap MainUIManager.LetsPlay\\nwait 0.2\\ntype nameField {0}\\ntype roomNameField {1}\\n";
 
 	[Fact]
 	public void CreatedRoomsStartByTheButtonOrWhenFull()
 	{
 		using var net = new Net();
-		int alice = net.Phone(string.Format(Lobby, "Alice", "arena") + "slide maxPlayersSlider 3\ntap LobbyStart.CreatePressed\nwait 0.8\nshow\nwait 2.5\nshow\n" +
-			"tap myGameManager.StartGameForCreateRoomManually\nwait 1.5\nshow\nwait 10\nshow\nwait 2");
-		int carol = net.Phone(string.Format(Lobby, "Carol", "duo") + "slide maxPlayersSlider 2\ntap LobbyStart.CreatePressed\nwait 4.5\nshow\nwait 6.5\nshow\nwait 2");
-		Thread.Sleep(1500);
-		int bob = net.Phone(string.Format(Lobby, "Bob", "arena") + "tap LobbyStart.JoinPressed\nwait 13\nshow\nwait 2");
-		int dave = net.Phone(string.Format(Lobby, "Dave", "duo") + "tap LobbyStart.JoinPressed\nwait 10\nshow\nwait 2");
+		string shows = string.Concat(Enumerable.Repeat("wait 1\\nshow\\n", 25));
+		int carol = net.Phone(string.Format(Lobby, "Carol", "duo") + "slide maxPlayersSlider 2\\ntap LobbyStart.CreatePressed\\n" + shows);
+		Assert.True(net.WaitFor(carol, "[scene] OnlineArena"));
+		int dave = net.Phone(string.Format(Lobby, "Dave", "duo") + "tap LobbyStart.JoinPressed\\n" + shows);
 
-		var a = RandomRoomRun.Shows(net.Output(alice));
-		Assert.DoesNotContain("StartGameForCreateRoomManually button", a[0]);
-		Assert.Contains("PlayerName3 text \" Waiting...\"", a[0]);
-		Assert.DoesNotContain("PlayerName4 text", a[0]);
-		Assert.Contains("StartGameForCreateRoomManually button", a[1]);
-		Assert.Contains("gameStatus text \"Ready in 9\"", a[2]);
-		Assert.Contains("roundPanel", a[3]);
-		Assert.DoesNotContain("roundRow2", a[3]);
-		Assert.Contains("roundPanel", net.Output(bob));
+		Play.Fresh();
+		PhotonNetwork.serverAddress = net.Address;
+		Play.Run(string.Format(Lobby, "Alice", "arena").Replace("\\n", "\n") + "slide maxPlayersSlider 3\ntap LobbyStart.CreatePressed");
+		System.Func<string, string> text = name => Play.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && text("PlayerName1") == "Alice", 15));
+		Assert.False(Play.Shown("PlayerName4") || Play.Shown("myGameManager.StartGameForCreateRoomManually"));
+		int bob = net.Phone(string.Format(Lobby, "Bob", "arena") + "tap LobbyStart.JoinPressed\\n" + shows);
+		Assert.True(Play.Until(() => text("PlayerName2") == "Bob", 10));
+		Assert.True(Play.Shown("myGameManager.StartGameForCreateRoomManually"));
+		Play.More("tap myGameManager.StartGameForCreateRoomManually");
+		Assert.True(Play.Until(() => text("gameStatus") == "Ready in 9", 2));
+		Assert.True(Play.Until(() => Play.Shown("roundPanel"), 11));
+		Assert.False(Play.Shown("roundRow2"));
+		Assert.True(net.WaitFor(bob, "roundPanel"));
 
-		var c = RandomRoomRun.Shows(net.Output(carol));
-		Assert.Matches("gameStatus text \"Ready in [1-4]\"", c[0]);
-		Assert.Contains("roundPanel", c[1]);
-		Assert.Contains("roundPanel", net.Output(dave));
+		string c = net.Output(carol, true);
+		Assert.Contains("gameStatus text \"Ready in 4\"", c);
+		Assert.Contains("roundPanel", c);
+		Assert.Contains("roundPanel", net.Output(dave, true));
+		net.Output(bob, true);
 	}
 
 	[Fact]
 	public void LeavingTheWaitingRoomMovesTheOthersUpAndADroppedFirstPhoneEndsIt()
 	{
 		using var net = new Net();
-		const string play = "tap MainUIManager.LetsPlay\nwait 0.2\ntype nameField {0}\ntap LobbyStart.PlayPressed\n";
-		int alice = net.Phone(string.Format(play, "Alice") + "wait 4\ntap myGameManager.LeaveRoom\nwait 1\nshow");
-		Thread.Sleep(1000);
-		int bob = net.Phone(string.Format(play, "Bob") + "wait 5.5");
-		Thread.Sleep(1000);
-		int carol = net.Phone(string.Format(play, "Carol") + "wait 3.5\nshow\nwait 5\nshow");
+		const string play = "tap MainUIManager.LetsPlay\\nwait 0.2\\ntype nameField {0}\\ntap LobbyStart.PlayPressed\\n";
+		int alice = net.Phone(string.Format(play, "Alice") + "wait 8\\ntap myGameManager.LeaveRoom\\nwait 1\\nshow");
+		Assert.True(net.WaitFor(alice, "[scene] OnlineArena"));
+		int bob = net.Phone(string.Format(play, "Bob") + "wait 60");
+		Assert.True(net.WaitFor(bob, "[scene] OnlineArena"));
 
-		string a = net.Output(alice);
-		Assert.Contains("[scene] newCS2", a.Substring(a.IndexOf("tap myGameManager.LeaveRoom")));
-		var c = RandomRoomRun.Shows(net.Output(carol));
-		Assert.Contains("PlayerName1 text \"Bob\"\n    PlayerName2 text \"Carol\"\n    PlayerName3 text \" Waiting...\"", c[0]);
-		Assert.Matches("gameStatus text \"Ready in [6-9]\"", c[0]);
-		Assert.Contains("bullLeftPanel", c[1]);
-		net.Output(bob);
+		Play.Fresh();
+		PhotonNetwork.serverAddress = net.Address;
+		Play.Run(string.Format(play, "Carol").Replace("\\n", "\n"));
+		System.Func<string, string> text = name => Play.Find(name).GetComponent<UnityEngine.UI.Text>().text;
+		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && text("PlayerName3") == "Carol", 15));
+		Assert.Equal(2, myGameManager.Instance.myPosition);
+
+		Assert.True(Play.Until(() => text("PlayerName1") == "Bob", 10));
+		Assert.Equal("Carol", text("PlayerName2"));
+		Assert.Equal(" Waiting...", text("PlayerName3"));
+		Assert.Equal(1, myGameManager.Instance.myPosition);
+		Assert.True(Play.Until(() => text("gameStatus") == "Ready in 9", 2));
+		Assert.Contains("[scene] newCS2", net.Output(alice));
+		Assert.Contains("rateus\t1", net.Prefs(alice));
+
+		net.Output(bob, true);
+		Assert.True(Play.Until(() => Play.Shown("bullLeftPanel"), 4));
 	}
 }

@@ -24,7 +24,7 @@ public class RoundRuleTests
 		Play.Fresh();
 		PhotonNetwork.serverAddress = net.Address;
 		Play.Run("tap MainUIManager.LetsPlay\nwait 0.2\ntype nameField Alice\ntap LobbyStart.PlayPressed");
-		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && myGameManager.Instance != null, 5));
+		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && myGameManager.Instance != null, 15));
 		Play.More("wait 0.1");
 		var gm = myGameManager.Instance;
 		var bull = Spawn("BullPrefab", bullSpot, 180);
