@@ -125,10 +125,11 @@ public class OnlineTests : IClassFixture<RandomRoomRun>
 	{
 		using var net = new Net();
 		const string play = "tap MainUIManager.LetsPlay\\nwait 0.2\\ntype nameField {0}\\ntap LobbyStart.PlayPressed\\n";
-		int alice = net.Phone(string.Format(play, "Alice") + "wait 8\\ntap myGameManager.LeaveRoom\\nwait 1\\nshow");
-		Assert.True(net.WaitFor(alice, "[scene] OnlineArena"));
-		int bob = net.Phone(string.Format(play, "Bob") + "wait 60");
+		// Alice leaves 9 s in, inside the 10 s countdown that Carol's join starts over.
+		int alice = net.Phone(string.Format(play, "Alice") + "wait 9\\ntap myGameManager.LeaveRoom\\nwait 1\\nshow");
+		int bob = net.Phone("wait 1.5\\n" + string.Format(play, "Bob") + "wait 60");
 		Assert.True(net.WaitFor(bob, "[scene] OnlineArena"));
+		Assert.True(net.WaitFor(alice, "OnPhotonPlayerConnected() Bob"));
 
 		Play.Fresh();
 		PhotonNetwork.serverAddress = net.Address;
@@ -137,15 +138,17 @@ public class OnlineTests : IClassFixture<RandomRoomRun>
 		Assert.True(Play.Until(() => EngineLoop.activeScene == "OnlineArena" && text("PlayerName3") == "Carol", 15));
 		Assert.Equal(2, myGameManager.Instance.myPosition);
 
-		Assert.True(Play.Until(() => text("PlayerName1") == "Bob", 10));
+		Assert.True(Play.Until(() => text("PlayerName1") == "Bob", 15));
 		Assert.Equal("Carol", text("PlayerName2"));
 		Assert.Equal(" Waiting...", text("PlayerName3"));
 		Assert.Equal(1, myGameManager.Instance.myPosition);
-		Assert.True(Play.Until(() => text("gameStatus") == "Ready in 9", 2));
+		// Bob, now first, starts the countdown over.
+		Assert.True(Play.Until(() => text("gameStatus") == "Ready in 10", 3));
+		Assert.True(Play.Until(() => text("gameStatus") == "Ready in 9", 3));
 		Assert.Contains("[scene] newCS2", net.Output(alice));
 		Assert.Contains("rateus\t1", net.Prefs(alice));
 
 		net.Output(bob, true);
-		Assert.True(Play.Until(() => Play.Shown("bullLeftPanel"), 4));
+		Assert.True(Play.Until(() => Play.Shown("bullLeftPanel"), 6));
 	}
 }

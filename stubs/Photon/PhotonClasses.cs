@@ -14,8 +14,6 @@ public class PhotonPlayer
 {
 	public int ID;
 	public string NickName;
-	public bool IsLocal;
-	public bool IsMasterClient => PhotonNetwork.masterClient == this;
 	public override string ToString() => NickName;
 }
 
@@ -24,7 +22,6 @@ public class PhotonStream
 	internal readonly List<object> data = new List<object>();
 	int read;
 	public bool isWriting { get; internal set; }
-	public bool isReading => !isWriting;
 	public void SendNext(object obj) => data.Add(obj);
 	public object ReceiveNext() => data[read++];
 }

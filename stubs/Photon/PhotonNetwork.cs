@@ -1,8 +1,8 @@
 // Stand-in for the networking service's client (PUN's PhotonNetwork): connects to the relay server
 // (stubs/PhotonServer) at serverAddress, this machine by default, joins rooms and passes RPCs,
 // instantiations and view updates. Incoming messages are handled between frames on the main thread
-// (Service); a message for a view that does not exist yet waits until the scene that holds it has
-// loaded and started.
+// (Service), and not while a scene is loading; a message for a view that does not exist yet waits
+// until the scene that holds it has loaded.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -39,7 +39,7 @@ public static class PhotonNetwork
 	/// <summary>Where the relay server listens: host:port.</summary>
 	public static string serverAddress = "127.0.0.1:5055";
 	public static bool connected;
-	public static PhotonPlayer player = new PhotonPlayer { ID = -1, NickName = "", IsLocal = true };
+	public static PhotonPlayer player = new PhotonPlayer { ID = -1, NickName = "" };
 	public static PhotonPlayer[] playerList = new PhotonPlayer[0];
 	public static Room room;
 	public static IPunPrefabPool PrefabPool;
@@ -201,16 +201,15 @@ public static class PhotonNetwork
 
 	static PhotonPlayer Player(int actor) => playerList.FirstOrDefault(p => p.ID == actor);
 
-	/// <summary>A view whose scripts have all started, so that it can take messages.</summary>
-	static PhotonView ReadyView(int viewId) => EngineLoop.objects.Where(o => o.activeInHierarchy)
-		.Select(o => o.GetComponent<PhotonView>()).FirstOrDefault(v => v != null && v.viewID == viewId
-			&& v.gameObject.GetComponents<UnityEngine.MonoBehaviour>().All(m => m.started || !m.enabled));
+	static PhotonView View(int viewId) => EngineLoop.objects.Where(o => o.activeInHierarchy)
+		.Select(o => o.GetComponent<PhotonView>()).FirstOrDefault(v => v != null && v.viewID == viewId);
 
 	/// <summary>Called by the host between frames: handles what came in, and sends this phone's views about ten times a second.</summary>
 	public static void Service()
 	{
+		if (EngineLoop.loading) return;
 		foreach (var m in waiting.ToList())
-			if (ReadyView((int)m["view"]) != null) { waiting.Remove(m); Handle(m); }
+			if (View((int)m["view"]) != null) { waiting.Remove(m); Handle(m); }
 		while (incoming.TryDequeue(out var m)) Handle(m);
 		if (inRoom && Time.frameCount % 3 == 0) SendViews();
 	}
@@ -290,7 +289,7 @@ public static class PhotonNetwork
 			case "rpc":
 			case "sync":
 				if (!inRoom) break;
-				var target = ReadyView((int)m["view"]);
+				var target = View((int)m["view"]);
 				if (target == null) { if (ev == "rpc") waiting.Add(m); break; }
 				if (ev == "rpc")
 				{

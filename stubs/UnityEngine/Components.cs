@@ -16,7 +16,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Texture mainTexture;
-		public Color color = Color.white;
 	}
 
 	public class Renderer : Component
@@ -59,7 +58,6 @@ namespace UnityEngine
 		public void SetTrigger(string name) => triggers.Add(name);
 		public void ResetTrigger(string name) => triggers.Remove(name);
 		public void SetInteger(string name, int value) => integers[name] = value;
-		public int GetInteger(string name) => integers.TryGetValue(name, out var v) ? v : 0;
 		public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
 		public void SetLookAtWeight(float weight) => lookAtWeight = weight;
 	}

@@ -45,6 +45,9 @@ namespace UnityEngine
 
 		public static void RequestScene(string name) => pendingScene = name;
 
+		/// <summary>A scene is still loading: one is requested, or scripts of the active scene have not started yet.</summary>
+		public static bool loading => pendingScene != null || LiveScripts().Any(mb => mb.enabled && !mb.started);
+
 		/// <summary>Destroys every object not kept across loads, builds the named scene and wakes it.</summary>
 		public static void LoadScene(string name)
 		{

@@ -99,7 +99,6 @@ namespace UnityEngine
 
 		public Transform parent { get => parentTransform; set => SetParent(value); }
 		public Transform root => parentTransform == null ? this : parentTransform.root;
-		public int childCount => children.Count;
 		public Transform GetChild(int i) => children[i];
 
 		public void SetParent(Transform p, bool worldPositionStays = true)
@@ -124,13 +123,12 @@ namespace UnityEngine
 			set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
 		}
 
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+		public Vector3 eulerAngles => rotation.eulerAngles;
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
 			position += relativeTo == Space.World ? translation : rotation * translation;
 		public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-		public void LookAt(Transform target) => LookAt(target.position);
 	}
 
 	public sealed class Coroutine
@@ -140,9 +138,7 @@ namespace UnityEngine
 		internal float resumeAt;
 	}
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }

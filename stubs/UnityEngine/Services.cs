@@ -30,7 +30,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => EngineLoop.output(message?.ToString());
-		public static void LogWarning(object message) => EngineLoop.output("[warning] " + message);
 		public static void LogError(object message) => EngineLoop.output("[error] " + message);
 	}
 
@@ -80,11 +79,8 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0) => int.TryParse(Get(key), out var v) ? v : defaultValue;
 		public static float GetFloat(string key, float defaultValue = 0) =>
 			float.TryParse(Get(key), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
-		public static string GetString(string key, string defaultValue = "") => Get(key) ?? defaultValue;
 		public static void SetInt(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
 		public static void SetFloat(string key, float value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
-		public static void SetString(string key, string value) => Set(key, value);
-		public static bool HasKey(string key) => values.ContainsKey(key);
 	}
 }
 
