@@ -59,7 +59,7 @@ namespace UnityEngine
 			building = true;
 			try { if (scenes.TryGetValue(name, out var build)) build(); }
 			finally { building = false; }
-			foreach (var o in objects.ToList()) if (o.activeInHierarchy) Awaken(o);
+			foreach (var o in Roots()) Awaken(o);
 		}
 
 		/// <summary>Runs Awake on the scripts of an active object and its children that have not woken yet.</summary>
@@ -72,6 +72,9 @@ namespace UnityEngine
 				if (child.gameObject.activeInHierarchy) Awaken(child.gameObject);
 		}
 
+		/// <summary>Active objects without a parent; Awaken goes down to their children itself.</summary>
+		static List<GameObject> Roots() => objects.Where(o => o.transform.parent == null && o.activeInHierarchy).ToList();
+
 		static IEnumerable<MonoBehaviour> LiveScripts() => objects.ToList().Where(o => o.activeInHierarchy)
 			.SelectMany(o => o.components.OfType<MonoBehaviour>().ToList());
 
@@ -81,7 +84,7 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
-			foreach (var o in objects.ToList()) if (o.activeInHierarchy) Awaken(o);
+			foreach (var o in Roots()) Awaken(o);
 			foreach (var mb in LiveScripts())
 				if (mb.awoken && !mb.started && Runs(mb)) { mb.started = true; Call(mb, "Start"); }
 			foreach (var mb in LiveScripts()) if (mb.started && Runs(mb)) Call(mb, "Update");
