@@ -407,6 +407,7 @@ public class AIPlayerManager : MonoBehaviour
     public void PlayerWin()
     {
        
+        AIGameManager.Instance.CancelInvoke("ReduceTime");
         AIGameManager.Instance.gamePanel.SetActive(false);
         AIGameManager.Instance.bullWinCamera.SetActive(true);
         AIGameManager.Instance.myPlayerObject.GetComponent<AudioSource>().enabled = false;

@@ -205,6 +205,7 @@ public class MyLobbyManager : Photon.PunBehaviour {
 		if (position < 0 || position >= playerNames.Length)
 			return;
 		myGameManager.Instance.isGameEnd = true;
+		myGameManager.Instance.CancelInvoke ("ReduceTime");
 		myGameManager.Instance.SubmitScores ();
 		endGameWinnerName.text = playerNames [position];
 		ingamePanel.SetActive (false);

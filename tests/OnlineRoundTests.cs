@@ -64,7 +64,6 @@ public sealed class BullRoundRun : IDisposable
 		Play.Until(() => Play.Shown("endGamePanel"), 8);
 		winner = gm.myLobbyManager.endGameWinnerName.text;
 		bullCameraShown = gm.bullWinCamera.activeSelf;
-		bullWins = PlayerPrefs.GetInt("bull_wins");
 		Play.More("tap myGameManager.CallEndGame");
 		Play.Until(() => false, 3.5f);
 		endNames = string.Join(",", gm.myLobbyManager.endGamePlayerNames.Select(t => t.text));
@@ -72,6 +71,9 @@ public sealed class BullRoundRun : IDisposable
 		goldcoins = PlayerPrefs.GetInt("goldcoins").ToString();
 		Bob = net.Output(bob, true);
 		Carol = net.Output(carol, true);
+		// On past the round clock's end: the win is counted once.
+		Play.More("wait 300");
+		bullWins = PlayerPrefs.GetInt("bull_wins");
 	}
 
 	public void Dispose() => net.Dispose();

@@ -127,6 +127,10 @@ public class RoundRuleTests
 		var (net, bull, players) = Round(1);
 		using var _ = net;
 		var player = players[0];
+		var gm = myGameManager.Instance;
+		gm.myChoice = 2;
+		gm.currentRoundtime = gm.roundTime;
+		gm.StartTheTimer();
 		player.myBullHP = 2;
 		Put(player, bull, new Vector3(1.2f, 0, 0));
 		Play.More("wait 0.1");
@@ -138,6 +142,10 @@ public class RoundRuleTests
 		Play.Until(() => Play.Shown("endGamePanel"), 3);
 		Assert.Equal("Alice", myGameManager.Instance.myLobbyManager.endGameWinnerName.text);
 		Assert.Equal(1, PlayerPrefs.GetInt("player_wins"));
+
+		// The win stands past the round clock's end on the bull's phone.
+		Assert.DoesNotContain("GameBullWin", Play.More("wait 300"));
+		Assert.Equal(0, PlayerPrefs.GetInt("bull_wins"));
 	}
 
 	[Fact]

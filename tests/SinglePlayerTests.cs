@@ -91,6 +91,11 @@ public class SinglePlayerTests
 		Assert.False(Play.Shown("gamePanel"));
 		Assert.Empty(GameObject.FindGameObjectsWithTag("Player"));
 		Assert.Null(GameObject.FindGameObjectWithTag("Bull"));
+
+		// The win stands past the round clock's end.
+		output = Play.More("wait 120");
+		Assert.DoesNotContain("SinglePlayerWin", output);
+		Assert.DoesNotContain("bull_victory", output);
 	}
 
 	[Fact]
@@ -117,6 +122,12 @@ public class SinglePlayerTests
 		Play.More("wait 2");
 		Assert.True(Play.Shown("playerLosePanel"));
 		Assert.Null(GameObject.FindGameObjectWithTag("Bull"));
+
+		// The players' win stands past the round clock's end.
+		output = Play.More("wait 120");
+		Assert.DoesNotContain("SinglePlayerWin", output);
+		Assert.DoesNotContain("bull_victory", output);
+		Assert.False(Play.Shown("playerWinPanel"));
 	}
 
 	[Fact]
