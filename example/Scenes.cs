@@ -95,7 +95,8 @@ namespace Host
 		static void BaseScene()
 		{
 			var music = Obj("MenuMusic");
-			Audio(music, "menu_music").loop = true;
+			var musicSource = Audio(music, "menu_music");
+			musicSource.loop = musicSource.playOnAwake = true;
 			Add<MenuSoundManager>(music);
 			Add<GoogleAdsManagerScript>(Obj("GoogleAdsManager"));
 

@@ -72,6 +72,7 @@ public class HowToPlayTests
 		Assert.Contains("[scene] Controls", output);
 		Assert.Equal("baseScene", EngineLoop.activeScene);
 		Assert.True(Play.Shown("basePanel") && !Play.Shown("settingPanel"));
+		Assert.True(Assert.Single(EngineLoop.objects, o => o.name == "MenuMusic").GetComponent<AudioSource>().isPlaying);
 
 		Play.Run("wait 0.1\ntap MainUIManager.SettingsPressed\ntap MainUIManager.HowToPlayPressed\nwait 0.1\n" +
 			"tap timeline_control.back_btn_click\nwait 0.1");

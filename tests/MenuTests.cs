@@ -27,7 +27,7 @@ public class MenuTests
 		Assert.Contains("rightCtrToggle toggle on", output);
 		Assert.Contains("bgmSlider slider 0.3", output);
 		Assert.Contains("sfxSlider slider 0.6", output);
-		Assert.Contains("MenuMusic audio volume 0.3", output);
+		Assert.Contains("MenuMusic audio volume 0.3 playing menu_music", output);
 		Assert.Contains("MenuCanvas audio volume 0.6", output);
 		Assert.True(Play.Shown("noInternetPanel") && Play.Shown("rateusPanel") && Play.Shown("settingPanel"));
 		Assert.False(Play.Shown("basePanel"));

@@ -36,7 +36,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1;
-		public bool loop;
+		public bool loop, playOnAwake;
 		public bool isPlaying { get; private set; }
 
 		public void Play()

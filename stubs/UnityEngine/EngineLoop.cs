@@ -62,12 +62,18 @@ namespace UnityEngine
 			foreach (var o in Roots()) Awaken(o);
 		}
 
-		/// <summary>Runs Awake on the scripts of an active object and its children that have not woken yet.</summary>
+		/// <summary>Runs Awake on the scripts of an active object and its children that have not woken yet,
+		/// and plays their audio sources that play on awake.</summary>
 		public static void Awaken(GameObject root)
 		{
 			if (building || !root.activeInHierarchy) return;
-			foreach (var mb in root.components.OfType<MonoBehaviour>().ToList())
-				if (!mb.awoken && !mb.destroyed) { mb.awoken = true; Call(mb, "Awake"); }
+			foreach (var b in root.components.OfType<Behaviour>().ToList())
+			{
+				if (b.awoken || b.destroyed) continue;
+				b.awoken = true;
+				if (b is MonoBehaviour) Call(b, "Awake");
+				else if (b is AudioSource { playOnAwake: true, enabled: true } source) source.Play();
+			}
 			foreach (var child in root.transform.children.ToList())
 				if (child.gameObject.activeInHierarchy) Awaken(child.gameObject);
 		}

@@ -86,6 +86,7 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		public bool enabled = true;
+		internal bool awoken;
 	}
 
 	public enum Space { World, Self }
@@ -146,7 +147,7 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool awoken, started;
+		internal bool started;
 
 		public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
