@@ -116,10 +116,13 @@ public class AIGameManager : MonoBehaviour
             {
                 thePlayerNames[i].gameObject.SetActive(false);
                 // The round panels are indexed one lower than the other lists, so slot i of the
-                // name list matches slot i-1 here. This only runs for i >= maxPlayers, so i-1 is
-                // never negative while maxPlayers is at least 1.
-                myLobbyManager.roundHumanNames[i - 1].gameObject.SetActive(false);
-                myLobbyManager.roundHumanScores[i - 1].gameObject.SetActive(false);
+                // name list matches slot i-1 here. Slot 0 has no round panel, which matters when
+                // maxPlayers is 0.
+                if (i > 0)
+                {
+                    myLobbyManager.roundHumanNames[i - 1].gameObject.SetActive(false);
+                    myLobbyManager.roundHumanScores[i - 1].gameObject.SetActive(false);
+                }
                 myLobbyManager.endGamePlayerNames[i].gameObject.SetActive(false);
                 myLobbyManager.endGamePlayerScores[i].gameObject.SetActive(false);
             }

@@ -27,6 +27,8 @@ public class SinglePlayerTests
 	{
 		Play.Fresh();
 		PlayerPrefs.SetInt("ctr_type", 2);
+		// Room type 2 left with no saved player count: every name slot is hidden and the round is still set up.
+		PlayerPrefs.SetInt("room_type", 2);
 		string output = Play.Run("tap MainUIManager.single_player_btn_click\nwait 6\nshow\nwait 1\nshow\nwait 1\nshow\nwait 1\nshow");
 		var waiting = Players.Select(p => Vector3.Distance(p.transform.position, Bull.transform.position)).ToArray();
 		output += Play.More("wait 1\nshow\nwait 1\nshow");
@@ -39,6 +41,8 @@ public class SinglePlayerTests
 		Assert.True(Play.Shown("deerButtons2") && Play.Shown("Joystick2"));
 		Assert.False(Play.Shown("deerButtons") || Play.Shown("Joystick") || Play.Shown("chickenButtons2"));
 		Assert.Contains("MenuMusic audio volume 0", shows[5]);
+		Assert.DoesNotContain("[error]", output);
+		Assert.False(Play.Shown("PlayerName2"));
 		Assert.All(Players, p => Assert.True(Vector3.Distance(p.transform.position, Bull.transform.position) < waiting[System.Array.IndexOf(Players, p)] - 3));
 	}
 
