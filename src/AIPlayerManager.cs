@@ -966,8 +966,9 @@ public class AIPlayerManager : MonoBehaviour
 
     public void Update()
     {
-        // Pressing E replays the bull entry sequence, which starts the countdown again.
-        if(Input.GetKeyDown(KeyCode.E))
+        // Pressing E replays the bull entry sequence, which starts the countdown again, only until
+        // the round has started.
+        if(Input.GetKeyDown(KeyCode.E) && myType == 2 && !AIGameManager.Instance.canPlayerMove)
         {
             StartCoroutine("myEntryStuff");
         }

@@ -1306,8 +1306,9 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
 
 
 
-        // Pressing E replays the bull entry sequence locally.
-        if (Input.GetKeyDown(KeyCode.E))
+        // Pressing E replays the bull entry sequence, only while the room is waiting, so a running
+        // round is not restarted.
+        if (Input.GetKeyDown(KeyCode.E) && myType == 2 && myGameManager.Instance.myGameIsWaiting)
         {
             StartCoroutine("myEntryStuff");
 

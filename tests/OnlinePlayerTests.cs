@@ -129,8 +129,9 @@ public class OnlinePlayerTests
 
 		Play.More("key W\nwait 0.1\nkey Q\nwait 0.1");
 		Assert.True(gm.bullWinCamera.activeSelf && gm.playerWinCamera.activeSelf);
+		// E in a running round restarts no countdown (it replays the entry in the waiting room only).
 		Play.More("key E\nwait 2.6");
-		Assert.Equal("3", gm.countDownGameText.text);
+		Assert.False(gm.countDownGameText.gameObject.activeSelf);
 		int characters = GameObject.FindGameObjectsWithTag("Player").Length;
 		Play.More("key P\nwait 0.1\nkey B\nwait 0.1");
 		Assert.Equal(characters + 1, GameObject.FindGameObjectsWithTag("Player").Length);

@@ -175,6 +175,15 @@ public class RoundRuleTests
 	}
 
 	[Fact]
+	public void TheEntryKeyReplaysTheBullsEntryOnceInTheWaitingRoom()
+	{
+		var (net, bull, _) = Round(1);
+		using var __ = net;
+		Play.More("key E\nwait 2.6");
+		Assert.Equal("3", myGameManager.Instance.countDownGameText.text);
+	}
+
+	[Fact]
 	public void TheRoundClockShowsMinutesAndSecondsOnEveryPhone()
 	{
 		var (net, bull, _) = Round(0);
