@@ -220,7 +220,10 @@ public class MainUIManager : MonoBehaviour
 	}
 	public void AudioToggleChanged(bool myValue)
 	{
-		myAS.Play();
+		if (starttest)
+		{
+			myAS.Play();
+		}
 		if (myValue)
 		{
 			PlayerPrefs.SetInt("audio", 1);
