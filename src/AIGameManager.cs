@@ -247,6 +247,7 @@ public class AIGameManager : MonoBehaviour
         if (playerKilled == 4)
         {
             playerKilled = 0;
+            CancelInvoke("ReduceTime");
             Dictionary<string, object> crashParams = new Dictionary<string, object>();
             crashParams.Add("time", currentRoundtime);
             Analytics.CustomEvent("SinglePlayerWin", crashParams);
