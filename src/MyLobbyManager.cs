@@ -76,6 +76,7 @@ public class MyLobbyManager : Photon.PunBehaviour {
 			if (myBull == null || remainPlayers.Length == 0) {
 				CancelInvoke ();
 				myGameManager.Instance.photonView.RPC ("BullLeftScene", PhotonTargets.All, new object[0]);
+				return;
 			}
 
 			if(myGameManager.Instance.myChoice==2)

@@ -286,7 +286,7 @@ public class myGameManager : PunBehaviour
         myLobbyManager.startPanel.SetActive(false);
 
         myCam.gameObject.transform.position = new Vector3(-9.1f, 28.2f, 16.5f);
-        GameObject playerGameObject = new GameObject();
+        GameObject playerGameObject = null;
 
         playerGameObject = PhotonNetwork.Instantiate(this.chickPrefab.name, new Vector3(-17.3f, 0.5f, 29.3f), Quaternion.identity, 0);
         playerGameObject.transform.position = new Vector3(-15.78f, 0.5f, 28.12f);
@@ -323,7 +323,7 @@ public class myGameManager : PunBehaviour
         myLobbyManager.startPanel.SetActive(false);
 
         myCam.gameObject.transform.position = new Vector3(-9.1f, 28.2f, 16.5f);
-        GameObject playerGameObject = new GameObject();
+        GameObject playerGameObject = null;
 
         playerGameObject = PhotonNetwork.Instantiate(this.deerPrefab.name, new Vector3(-8.32f, 0.5f, 42.56f), Quaternion.identity, 0);
         playerGameObject.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
@@ -711,8 +711,9 @@ public class myGameManager : PunBehaviour
             InvokeRepeating("CountingDown", 1, 1);
         }
 
-        // In a created room, the host can start early once at least one other player has joined.
-        if (myLobbyManager.nameIndex >= 1 && myPosition == 0 && roomType == 2)
+        // In a created room, the host can start early once at least one other player has joined,
+        // until the room is full and counts down by itself.
+        if (myLobbyManager.nameIndex >= 1 && myLobbyManager.nameIndex < maxPlayers - 1 && myPosition == 0 && roomType == 2)
         {
             startGameCreateRoomBtn.SetActive(true);
         }
@@ -925,6 +926,7 @@ public class myGameManager : PunBehaviour
         {
             CancelInvoke();
             photonView.RPC("BullLeftScene", PhotonTargets.All);
+            return;
         }
 
         bullObj.GetComponent<myPlayerManager>().photonView.RPC("EntryAnimationsBull", PhotonTargets.All);
@@ -1094,7 +1096,7 @@ public class myGameManager : PunBehaviour
             Debug.Log("We are Instantiating LocalPlayer from " + SceneManagerHelper.ActiveSceneName);
 
 
-            GameObject playerGameObject = new GameObject();
+            GameObject playerGameObject = null;
 
             if (myChoice == 1)
             {
