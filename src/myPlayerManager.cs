@@ -1225,7 +1225,7 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
         myAnimator.ResetTrigger("backToIdle");
         myAnimator.ResetTrigger("idle");
         myAnimator.ResetTrigger("run");
-        myAnimator.SetTrigger("hit1");
+        myAnimator.SetTrigger("hit2");
         Invoke("CallReset", 2f);
     }
     [PunRPC]
