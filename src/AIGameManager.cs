@@ -267,7 +267,6 @@ public class AIGameManager : MonoBehaviour
     /// </summary>
     public void BullWin()
     {
-        CancelInvoke("ReduceTime");
         bullWinCamera.SetActive(true);
         AudioManagerScript.Instance.PlayBullVictory();
         myPlayerObject.GetComponent<AudioSource>().enabled = false;
