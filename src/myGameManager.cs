@@ -129,15 +129,18 @@ public class myGameManager : PunBehaviour
         }
 
         // Name slots at or above maxPlayers are hidden. The round-panel arrays are read at i - 1,
-        // one behind thePlayerNames and the end-game arrays, so this loop needs maxPlayers of at
-        // least 1 to stay in range.
+        // one behind thePlayerNames and the end-game arrays; slot 0 has no round panel, which
+        // matters when maxPlayers is 0.
         for (int i = 0; i < 5; i++)
         {
             if (i >= maxPlayers)
             {
                 thePlayerNames[i].gameObject.SetActive(false);
-                myLobbyManager.roundHumanNames[i - 1].transform.parent.gameObject.SetActive(false);
-                myLobbyManager.roundHumanScores[i - 1].gameObject.SetActive(false);
+                if (i > 0)
+                {
+                    myLobbyManager.roundHumanNames[i - 1].transform.parent.gameObject.SetActive(false);
+                    myLobbyManager.roundHumanScores[i - 1].gameObject.SetActive(false);
+                }
                 myLobbyManager.endGamePlayerNames[i].gameObject.SetActive(false);
                 myLobbyManager.endGamePlayerScores[i].gameObject.SetActive(false);
             }

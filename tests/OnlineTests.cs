@@ -49,6 +49,11 @@ public class OnlineTests : IClassFixture<RandomRoomRun>
 		Assert.Contains("[scene] newCS2", output);
 		Assert.Equal("baseScene", EngineLoop.activeScene);
 		Assert.True(Play.Shown("noInternetPanel"));
+		// The game scene opened with room type 2 and no saved player count still goes back to the lobby.
+		PlayerPrefs.SetInt("room_type", 2);
+		output = Play.Run("wait 0.2", "OnlineArena");
+		Assert.DoesNotContain("[error]", output);
+		Assert.Contains("[scene] newCS2", output);
 	}
 
 	[Fact]
