@@ -1119,7 +1119,7 @@ public class AIPlayerManager : MonoBehaviour
     public void FrontAttackBull( int playerPos)
     {
         
-        AIGameManager.Instance.myCam.DoSomething();
+        AIGameManager.Instance.myCam.StopFollowing();
         AIGameManager.Instance.myCamShake.enabled = true;
         AIGameManager.Instance.myCamShake.shakeDuration = 0.1f;
         Invoke("SwitchOnCamBack", 0.5f);

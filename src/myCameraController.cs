@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Follows a character with a fixed offset. DoSomething stops following so that a shake can move
-/// the camera; SwitchOnCamBack turns following back on.
+/// Follows a character with a fixed offset. StopFollowing lets a shake move the camera;
+/// SwitchOnCamBack turns following back on.
 /// </summary>
 public class myCameraController : MonoBehaviour
 {
@@ -16,7 +16,7 @@ public class myCameraController : MonoBehaviour
 		canFollow = true;
 	}
 
-	public void DoSomething()
+	public void StopFollowing()
 	{
 		canFollow = false;
 	}

@@ -1037,7 +1037,7 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
         myAnimator.ResetTrigger("idle");
         myAnimator.ResetTrigger("run");
 
-        myGameManager.Instance.myCam.DoSomething();
+        myGameManager.Instance.myCam.StopFollowing();
         myGameManager.Instance.myCamShake.enabled = true;
         myGameManager.Instance.myCamShake.shakeDuration = 0.1f;
 
@@ -1130,7 +1130,7 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
         myAnimator.ResetTrigger("idle");
         myAnimator.ResetTrigger("run");
 
-        myGameManager.Instance.myCam.DoSomething();
+        myGameManager.Instance.myCam.StopFollowing();
         myGameManager.Instance.myCamShake.enabled = true;
         myGameManager.Instance.myCamShake.shakeDuration = 0.1f;
 
@@ -1554,7 +1554,7 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
         // The camera shake plays only on the bull owner's screen.
         if (photonView.isMine)
         {
-            myGameManager.Instance.myCam.DoSomething();
+            myGameManager.Instance.myCam.StopFollowing();
             myGameManager.Instance.myCamShake.enabled = true;
             myGameManager.Instance.myCamShake.shakeDuration = 0.1f;
 
