@@ -289,9 +289,7 @@ public class myGameManager : PunBehaviour
         myLobbyManager.startPanel.SetActive(false);
 
         myCam.gameObject.transform.position = new Vector3(-9.1f, 28.2f, 16.5f);
-        GameObject playerGameObject = null;
-
-        playerGameObject = PhotonNetwork.Instantiate(this.chickPrefab.name, new Vector3(-17.3f, 0.5f, 29.3f), Quaternion.identity, 0);
+        GameObject playerGameObject = PhotonNetwork.Instantiate(this.chickPrefab.name, new Vector3(-17.3f, 0.5f, 29.3f), Quaternion.identity, 0);
         playerGameObject.transform.position = new Vector3(-15.78f, 0.5f, 28.12f);
 
         myIMS.myMMS = playerGameObject.GetComponent<MovementManager>();
@@ -302,9 +300,9 @@ public class myGameManager : PunBehaviour
         playerGameObject.GetComponent<myPlayerManager>().myIM = myIMS;
         playerGameObject.GetComponent<myPlayerManager>().myPlayerTextMesh.text = PhotonNetwork.playerName;
 
-        SkinnedMeshRenderer renderers = playerGameObject.GetComponentInChildren<SkinnedMeshRenderer>();
+        SkinnedMeshRenderer myRenderer = playerGameObject.GetComponentInChildren<SkinnedMeshRenderer>();
 
-        renderers.material.mainTexture = playerShirts[0];
+        myRenderer.material.mainTexture = playerShirts[0];
 
         myIMS.myPM.lookObj = myIMS.testTN;
         myIMS.myPM.ikActive = true;
@@ -326,9 +324,7 @@ public class myGameManager : PunBehaviour
         myLobbyManager.startPanel.SetActive(false);
 
         myCam.gameObject.transform.position = new Vector3(-9.1f, 28.2f, 16.5f);
-        GameObject playerGameObject = null;
-
-        playerGameObject = PhotonNetwork.Instantiate(this.deerPrefab.name, new Vector3(-8.32f, 0.5f, 42.56f), Quaternion.identity, 0);
+        GameObject playerGameObject = PhotonNetwork.Instantiate(this.deerPrefab.name, new Vector3(-8.32f, 0.5f, 42.56f), Quaternion.identity, 0);
         playerGameObject.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
 
         chickenButtons.SetActive(false);
@@ -410,9 +406,9 @@ public class myGameManager : PunBehaviour
                 // at itself.
                 if (bullObj != myPlayerObject && bullObj != null)
                 {
-                    SkinnedMeshRenderer myRennder = bullObj.GetComponentInChildren<SkinnedMeshRenderer>();
+                    SkinnedMeshRenderer myRenderer = bullObj.GetComponentInChildren<SkinnedMeshRenderer>();
 
-                    if (!myRennder.IsVisibleFrom(Camera.main))
+                    if (!myRenderer.IsVisibleFrom(Camera.main))
                     {
                         Vector3 bullDistance = bullObj.transform.position - myPlayerObject.transform.position;
                         // The larger horizontal offset picks the screen edge, and ties go to left
@@ -456,11 +452,11 @@ public class myGameManager : PunBehaviour
                 {
                     if (playerObj != myPlayerObject && playerObj != null)
                     {
-                        SkinnedMeshRenderer myRennder = playerObj.GetComponentInChildren<SkinnedMeshRenderer>();
+                        SkinnedMeshRenderer myRenderer = playerObj.GetComponentInChildren<SkinnedMeshRenderer>();
 
                         Color playerColor = playerObj.GetComponent<myPlayerManager>().myCircleSprite.color;
 
-                        if (!myRennder.IsVisibleFrom(Camera.main))
+                        if (!myRenderer.IsVisibleFrom(Camera.main))
                         {
                             Vector3 playerDistance = playerObj.transform.position - myPlayerObject.transform.position;
                             if (Mathf.Abs(playerDistance.x) >= Mathf.Abs(playerDistance.z))
@@ -699,8 +695,8 @@ public class myGameManager : PunBehaviour
         if (myPosition == 0)
         {
             CancelInvoke("CountingDown");
-            string myLMao = "WAITING FOR PLAYERS";
-            myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, myLMao);
+            string statusMessage = "WAITING FOR PLAYERS";
+            myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, statusMessage);
         }
 
         //When Create room end check
@@ -709,8 +705,8 @@ public class myGameManager : PunBehaviour
             //when people start to join you after you create
             startGameCreateRoomBtn.SetActive(false);
             countdownNum = 5;
-            string myLmao = "Ready in " + countdownNum.ToString();
-            myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, myLmao);
+            string statusMessage = "Ready in " + countdownNum.ToString();
+            myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, statusMessage);
             InvokeRepeating("CountingDown", 1, 1);
         }
 
@@ -740,8 +736,8 @@ public class myGameManager : PunBehaviour
 
             countdownNum = 10;
             isCountingDown = true;
-            string myLmao = "Ready in " + countdownNum.ToString();
-            myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, myLmao);
+            string statusMessage = "Ready in " + countdownNum.ToString();
+            myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, statusMessage);
             InvokeRepeating("CountingDown", 1, 1);
         }
     }
@@ -757,8 +753,8 @@ public class myGameManager : PunBehaviour
 
         photonView.RPC("SwitchOffNamesRoundPanel", PhotonTargets.All, myLobbyManager.nameIndex + 1);
 
-        string myLmao = "Ready in " + countdownNum.ToString();
-        myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, myLmao);
+        string statusMessage = "Ready in " + countdownNum.ToString();
+        myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, statusMessage);
         InvokeRepeating("CountingDown", 1, 1);
 
 
@@ -807,8 +803,8 @@ public class myGameManager : PunBehaviour
         }
         else
         {
-            string myLmao = "Ready in " + countdownNum.ToString();
-            myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, myLmao);
+            string statusMessage = "Ready in " + countdownNum.ToString();
+            myLobbyManager.photonView.RPC("ChangeStatus", PhotonTargets.All, statusMessage);
         }
     }
 
@@ -851,12 +847,11 @@ public class myGameManager : PunBehaviour
 
     public void FindAndSetNextRound()
     {
-        int random = 0;
         // The integer Random.Range leaves out the upper bound, giving 0 to maxPlayers - 1. It is
         // drawn once here and sent to all, so every client gets the same value.
-        random = Random.Range(0, maxPlayers);
+        int bullPosition = Random.Range(0, maxPlayers);
 
-        myLobbyManager.photonView.RPC("ChangetoRoundPanel", PhotonTargets.All, random);
+        myLobbyManager.photonView.RPC("ChangetoRoundPanel", PhotonTargets.All, bullPosition);
     }
 
     [PunRPC]
@@ -946,9 +941,9 @@ public class myGameManager : PunBehaviour
         // ctr_type 1 uses the first button and joystick set. Any other value uses the second set.
         if (myChoice == 1)
         {
-            int ctrType1 = PlayerPrefs.GetInt("ctr_type",1);
+            int ctrType = PlayerPrefs.GetInt("ctr_type",1);
 
-            if(ctrType1 == 1)
+            if(ctrType == 1)
             {
                 chickenButtons.SetActive(true);
             }
@@ -962,9 +957,9 @@ public class myGameManager : PunBehaviour
         }
         else
         {
-            int ctrType1 = PlayerPrefs.GetInt("ctr_type", 1);
+            int ctrType = PlayerPrefs.GetInt("ctr_type", 1);
 
-            if (ctrType1 == 1)
+            if (ctrType == 1)
             {
                 deerButtons.SetActive(true);
             }
@@ -977,9 +972,9 @@ public class myGameManager : PunBehaviour
             chickenButtons.SetActive(false);
         }
 
-        int ctrType = PlayerPrefs.GetInt("ctr_type", 1);
+        int joystickType = PlayerPrefs.GetInt("ctr_type", 1);
 
-        if(ctrType == 1)
+        if(joystickType == 1)
         {
             myJoystick.SetActive(true);
             myJoystick2.SetActive(false);
@@ -1050,11 +1045,10 @@ public class myGameManager : PunBehaviour
         // Whole seconds become m:ss. For example, 125 gives 12500 hundredths: 12500 / 6000 = 2
         // minutes, and (12500 % 6000) / 100 = 5 seconds, so the result is "2:05".
         int hundredths = (int)(elapsed * 100);
-        int d_seconds_dec = hundredths / 6000; // minutes
-        int d_seconds_units = (hundredths % 6000) / 100; // seconds
-        int remainder = hundredths % 100; //remainder of seconds
+        int minutes = hundredths / 6000;
+        int seconds = (hundredths % 6000) / 100;
 
-        return string.Format("{0}:{1:00}", d_seconds_dec, d_seconds_units);
+        return string.Format("{0}:{1:00}", minutes, seconds);
     }
 
     public void CallEndGame()
@@ -1136,9 +1130,9 @@ public class myGameManager : PunBehaviour
                 playerGameObject.GetComponent<myPlayerManager>().myCircleSprite.color = playerColors[playerStartingPos - 1];
                 var main = playerGameObject.GetComponent<myPlayerManager>().myCirclePS.main;
                 main.startColor = playerColors[playerStartingPos - 1];
-                SkinnedMeshRenderer renderers = playerGameObject.GetComponentInChildren<SkinnedMeshRenderer>();
+                SkinnedMeshRenderer myRenderer = playerGameObject.GetComponentInChildren<SkinnedMeshRenderer>();
 
-                renderers.material.mainTexture = playerShirts[playerStartingPos - 1];
+                myRenderer.material.mainTexture = playerShirts[playerStartingPos - 1];
 
                 // The color index is sent to all clients, so remote copies of this character get
                 // the same color.
