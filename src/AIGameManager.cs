@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
@@ -28,7 +27,7 @@ public class AIGameManager : MonoBehaviour
 
     public GameObject gamePanel;
     public GameObject[] allPlayers;
-    public UnityEngine.UI.Text timerText;
+    public Text timerText;
     public GameObject timerPanel;
 
     public InputManagerScript myIMS;
@@ -43,14 +42,14 @@ public class AIGameManager : MonoBehaviour
     public int playerGrabPoints, playerGrabSecondsPoints;
     
     public GameObject chickenButtons, deerButtons, chickenButtons2, deerButtons2, myJoystick, myJoystick2;
-    public UnityEngine.UI.Text[] thePlayerNames;
+    public Text[] thePlayerNames;
 
 
     public MyLobbyManager myLobbyManager;
     public int myPosition, myChoice, countdownNum;
     public int maxPlayers, roundTime, currentRoundtime, gameRoundCount;
     public int myScore;
-    public UnityEngine.UI.Text scoreText;
+    public Text scoreText;
 
     public GameObject loadingPanel;
     public bool isGameEnd, myGameIsWaiting;
@@ -62,16 +61,16 @@ public class AIGameManager : MonoBehaviour
     public bool inGameStarted;
 
     public bool doWeNeedArrows;
-    public UnityEngine.UI.Image[] topArrows, bottomArrows, leftArrows, rightArrows;
+    public Image[] topArrows, bottomArrows, leftArrows, rightArrows;
     public int roomType;
     public bool isCountingDown;
     public GameObject entranceCollider;
     public GameObject bullWinCamera, playerWinCamera;
-    public UnityEngine.UI.Text audioText;
-	public UnityEngine.UI.Text CtrText;
+    public Text audioText;
+	public Text CtrText;
     public Text latencyText;
-    public UnityEngine.AudioSource playerAudioSource;
-    public UnityEngine.UI.Text countDownGameText;
+    public AudioSource playerAudioSource;
+    public Text countDownGameText;
     public TMPro.TextMeshProUGUI countDownGameTextMesh;
     public GameObject connectionInterruptedPanel;
 
@@ -248,9 +247,9 @@ public class AIGameManager : MonoBehaviour
         {
             playerKilled = 0;
             CancelInvoke("ReduceTime");
-            Dictionary<string, object> crashParams = new Dictionary<string, object>();
-            crashParams.Add("time", currentRoundtime);
-            Analytics.CustomEvent("SinglePlayerWin", crashParams);
+            Dictionary<string, object> eventValues = new Dictionary<string, object>();
+            eventValues.Add("time", currentRoundtime);
+            Analytics.CustomEvent("SinglePlayerWin", eventValues);
             // The 3 second delay leaves time before the win screen appears and the bull and
             // players are destroyed.
             Invoke("BullWin", 3);
@@ -427,9 +426,9 @@ public class AIGameManager : MonoBehaviour
             AudioManagerScript.Instance.PlayBullVictory();
             gamePanel.SetActive(false);
             playerWinPanel.SetActive(true);
-            Dictionary<string, object> crashParams = new Dictionary<string, object>();
-            crashParams.Add("time", currentRoundtime);
-            Analytics.CustomEvent("SinglePlayerWin", crashParams);
+            Dictionary<string, object> eventValues = new Dictionary<string, object>();
+            eventValues.Add("time", currentRoundtime);
+            Analytics.CustomEvent("SinglePlayerWin", eventValues);
 
             GameObject bull = GameObject.FindGameObjectWithTag("Bull");
             GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
@@ -442,15 +441,14 @@ public class AIGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Turns whole seconds into m:ss. For 125 seconds, d = 12500, minutes = 2, seconds = 5, giving
-    /// "2:05". Hundredths are computed but left out of the string.
+    /// Turns whole seconds into m:ss. For 125 seconds, hundredths = 12500, minutes = 2, seconds = 5,
+    /// giving "2:05".
     /// </summary>
     string FormatSeconds(float elapsed)
     {
-        int d = (int)(elapsed * 100.00f);
-        int minutes = d / (60 * 100);
-        int seconds = (d % (60 * 100)) / 100;
-        int hundredths = d % 100;
+        int hundredths = (int)(elapsed * 100.00f);
+        int minutes = hundredths / (60 * 100);
+        int seconds = (hundredths % (60 * 100)) / 100;
         return String.Format("{0}:{1:00}", minutes, seconds);
     }
 
