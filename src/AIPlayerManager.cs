@@ -849,8 +849,8 @@ public class AIPlayerManager : MonoBehaviour
         if (myHP > 0)
         {
             // Random.Range with int bounds leaves out the upper value, so this picks 1 or 2.
-            int angle = Random.Range(1, 3);
-            if (angle == 1)
+            int hitType = Random.Range(1, 3);
+            if (hitType == 1)
             {
                 myAnimator.SetTrigger("hit1");
             }

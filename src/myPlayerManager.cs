@@ -735,12 +735,10 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
         
     public void MovementFn()
     {
-        Vector2 MyUhDirection = Vector2.zero;
-
-        MyUhDirection = new Vector2(CrossPlatformInputManager.GetAxis("Horizontal"), CrossPlatformInputManager.GetAxis("Vertical"));
+        Vector2 inputVector = new Vector2(CrossPlatformInputManager.GetAxis("Horizontal"), CrossPlatformInputManager.GetAxis("Vertical"));
 
     
-        mySpeedValue = MyUhDirection.magnitude;
+        mySpeedValue = inputVector.magnitude;
 
         float myDirection = 0f;
 
@@ -748,17 +746,17 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
         // moves the character.
         if (mySpeedValue > 0.1)
         {
-            if (MyUhDirection.x<0)
+            if (inputVector.x<0)
             {
                 // Atan2(x, y) gives the heading measured clockwise from +Z, in the range
                 // -180..180. For a left-pointing stick it is negative, and this lifts it into
                 // 180..360. Example: input (-1, 0) gives atan2 = -90, and 360 - (-90)*(-1) = 270.
-                myDirection =  360 - (Mathf.Atan2(MyUhDirection.x, MyUhDirection.y) * Mathf.Rad2Deg)*(-1);
+                myDirection =  360 - (Mathf.Atan2(inputVector.x, inputVector.y) * Mathf.Rad2Deg)*(-1);
             
             }
             else
             {
-                myDirection = Mathf.Atan2(MyUhDirection.x, MyUhDirection.y) * Mathf.Rad2Deg;
+                myDirection = Mathf.Atan2(inputVector.x, inputVector.y) * Mathf.Rad2Deg;
             }
 
 
@@ -1676,7 +1674,7 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
 
             if (myType == 1 && other.tag == "Boundary")
             {
-                print("OUT OF BOUNDS TRUE NOW!!"+ (this.gameObject).name);
+                print("OUT OF BOUNDS TRUE NOW!!"+ gameObject.name);
 
                 // Leaving the play area teleports the player to a fixed point. Catch flags are
                 // cleared, because the exit trigger for the catch zone may never fire.
