@@ -20,7 +20,7 @@ public class MainUIManager : MonoBehaviour
 	public Slider bgmSlider;
 	public Slider sfxSlider;
 	public Text versionText;
-	bool starttest;
+	bool isStarted;
 
 	public GameObject loadingPanel;
 	public GameObject loadingText;
@@ -89,7 +89,7 @@ public class MainUIManager : MonoBehaviour
 		myAS.volume = sfx;
 		// Set only after the toggles are restored above, so their change handlers skip the click
 		// sound during setup.
-		starttest = true;
+		isStarted = true;
 		// Rate us
 		if (PlayerPrefs.GetInt("rateus", 0) == 1)
 		{
@@ -220,7 +220,7 @@ public class MainUIManager : MonoBehaviour
 	}
 	public void AudioToggleChanged(bool myValue)
 	{
-		if (starttest)
+		if (isStarted)
 		{
 			myAS.Play();
 		}
@@ -236,7 +236,7 @@ public class MainUIManager : MonoBehaviour
 
 	public void LeftToggleChanged(bool myValue)
 	{
-		if (starttest)
+		if (isStarted)
 		{
 			myAS.Play();
 		}
@@ -250,7 +250,7 @@ public class MainUIManager : MonoBehaviour
 	}
 	public void RightToggleChanged(bool myValue)
 	{
-		if (starttest)
+		if (isStarted)
 		{
 			myAS.Play();
 		}

@@ -13,7 +13,7 @@ public class timeline_control : MonoBehaviour {
 	/// </summary>
 	public static AudioSource myAS;
 
-	bool starttest;
+	bool isStarted;
 
 	public int arrow_num;
 	public List<PlayableDirector> playableDirectors;
@@ -62,8 +62,8 @@ public class timeline_control : MonoBehaviour {
 		myAS = GetComponent <AudioSource> ();//playing audio clip
 		// Click volume comes from the "sfx" preference, which defaults to 1 when it was never
 		// saved.
-		float volum = PlayerPrefs.GetFloat ("sfx", 1f);
-		myAS.volume = volum;
+		float volume = PlayerPrefs.GetFloat ("sfx", 1f);
+		myAS.volume = volume;
 
 		// all_txts and all_des need at least as many entries as timelines, since all three share
 		// arrow_num.
@@ -91,7 +91,7 @@ public class timeline_control : MonoBehaviour {
 		}
 
 		// Set only after the first tab selection, so opening the screen plays no click sound.
-		starttest = true;
+		isStarted = true;
 	}
 	void Update () {	
 	}
@@ -146,7 +146,7 @@ public class timeline_control : MonoBehaviour {
 
 
 	public void tap_btns_click(string str){
-		if (starttest) {
+		if (isStarted) {
 			myAS.Play ();
 		}
 
