@@ -609,9 +609,9 @@ public class AIPlayerManager : MonoBehaviour
                     // Slerp with turnSpeed times deltaTime eases toward the stick direction over
                     // several frames instead of snapping.
                     this.transform.rotation = Quaternion.Slerp(this.transform.rotation, myQuat, turnSpeed * Time.deltaTime);
-                    // howAngle is the change in yaw this frame. Crossing 0/360 makes it jump by
+                    // rotDiff is the change in yaw this frame. Crossing 0/360 makes it jump by
                     // about 360, so its sign is unreliable for that frame.
-                    float howAngle = prevRotY - this.transform.rotation.eulerAngles.y;
+                    float rotDiff = prevRotY - this.transform.rotation.eulerAngles.y;
                     countRot++;
                     if (isBullHoldingPlayer && myType == 2)
                     {
@@ -620,21 +620,21 @@ public class AIPlayerManager : MonoBehaviour
                         if (countRot % 5 == 0)
                         {
                             
-                            if (howAngle > 0)
+                            if (rotDiff > 0)
                             {
                                 myAnimator.ResetTrigger("turn_right");
                                 myAnimator.SetTrigger("turn_left");
-                                if(howAngle < 5f)
+                                if(rotDiff < 5f)
                                 {
-                                    print("DIRECTION LEFT " + howAngle);
+                                    print("DIRECTION LEFT " + rotDiff);
                                 }
                                
                             }
                             else
                             {
-                                if(howAngle < -1f)
+                                if(rotDiff < -1f)
                                 {
-                                    print("DIRECTION RIGHT " + howAngle);
+                                    print("DIRECTION RIGHT " + rotDiff);
                                 }
                                 myAnimator.ResetTrigger("turn_left");
                                 myAnimator.SetTrigger("turn_right");

@@ -484,17 +484,17 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
         if(myBullHP >= myMaxBullHP)
         {
             Invoke("PlayerWin", 2f);
-            string killText = myBull.GetPhotonView().owner.NickName + " caught by " + photonView.owner.NickName + " !";
+            string statusMessage = myBull.GetPhotonView().owner.NickName + " caught by " + photonView.owner.NickName + " !";
 
 
-            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, killText);
+            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, statusMessage);
 
         } else
         {
-            string killText = myBull.GetPhotonView().owner.NickName + " caught by " + photonView.owner.NickName + " !";
+            string statusMessage = myBull.GetPhotonView().owner.NickName + " caught by " + photonView.owner.NickName + " !";
 
 
-            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, killText);
+            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, statusMessage);
 
         }
 
@@ -930,8 +930,8 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
             // The emission module is a struct wrapper around the live particle system, so setting
             // it through the copy still changes the effect. Emission is 100 for a run, 200 for a
             // dash and 0 when stopped.
-            var myParticle = myDustPS.emission;
-            myParticle.rateOverTime = 100;
+            var emission = myDustPS.emission;
+            emission.rateOverTime = 100;
         }
         myAudioSource.Stop();
         myAudioSource.clip = runningSound;
@@ -945,8 +945,8 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
     {
         if (myDustPS)
         {
-            var myParticle = myDustPS.emission;
-            myParticle.rateOverTime = 200;
+            var emission = myDustPS.emission;
+            emission.rateOverTime = 200;
         }
 
 
@@ -961,8 +961,8 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
     {
         if (myDustPS)
         {
-            var myParticle = myDustPS.emission;
-            myParticle.rateOverTime = 0;
+            var emission = myDustPS.emission;
+            emission.rateOverTime = 0;
         }
 
         myAudioSource.Stop();
@@ -973,8 +973,8 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
     {
         if (myDustPS)
         {
-            var myParticle = myDustPS.emission;
-            myParticle.rateOverTime = 0;
+            var emission = myDustPS.emission;
+            emission.rateOverTime = 0;
         }
 
         myAudioSource.Stop();
@@ -1081,10 +1081,10 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
             photonView.RPC("HitCommentary", PhotonTargets.All, hitCommentary);
 
             //bull attacked the player
-            string killText = myBull.GetPhotonView().owner.NickName + " attacked " + photonView.owner.NickName + " !";
+            string statusMessage = myBull.GetPhotonView().owner.NickName + " attacked " + photonView.owner.NickName + " !";
 
 
-            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, killText);
+            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, statusMessage);
 
         } else
         {
@@ -1098,10 +1098,10 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
             photonView.RPC("EliminateCommentary", PhotonTargets.All, eliminateCommentary);
 
             //bull attacked the player
-            string killText = myBull.GetPhotonView().owner.NickName + " killed " + photonView.owner.NickName + " !";
+            string statusMessage = myBull.GetPhotonView().owner.NickName + " killed " + photonView.owner.NickName + " !";
 
 
-            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, killText);
+            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, statusMessage);
 
 
             myGameManager.Instance.myLobbyManager.photonView.RPC("RemovePlayerFromGame", PhotonTargets.All, myGameManager.Instance.myPosition);
@@ -1161,10 +1161,10 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
 
 
             //bull attacked the player
-            string killText = myBull.GetPhotonView().owner.NickName + " attacked " + photonView.owner.NickName + " !";
+            string statusMessage = myBull.GetPhotonView().owner.NickName + " attacked " + photonView.owner.NickName + " !";
 
 
-            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, killText);
+            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, statusMessage);
 
         } else
         {
@@ -1178,10 +1178,10 @@ public class myPlayerManager : Photon.PunBehaviour, IPunObservable
             photonView.RPC("EliminateCommentary", PhotonTargets.All, eliminateCommentary);
 
             //bull attacked the player
-            string killText = myBull.GetPhotonView().owner.NickName + " killed " + photonView.owner.NickName + " !";
+            string statusMessage = myBull.GetPhotonView().owner.NickName + " killed " + photonView.owner.NickName + " !";
 
 
-            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, killText);
+            myGameManager.Instance.photonView.RPC("ShowStatusText", PhotonTargets.All, statusMessage);
 
             myGameManager.Instance.myLobbyManager.photonView.RPC("RemovePlayerFromGame", PhotonTargets.All, myGameManager.Instance.myPosition);
 
